@@ -1,0 +1,9 @@
+namespace WorkerThread
+{
+    public interface IExecute<T>
+    {
+        T Data {get;set;}
+
+        bool Execute();
+    }
+}

@@ -1,0 +1,10 @@
+using System;
+
+namespace GeneralTools
+{
+    public enum LogType
+    {
+        Exception,
+        Error
+    }
+}
