@@ -48,6 +48,7 @@ namespace QuadaTra.MainClass
         {
             ConcurrentBag<IPAddress> iplist = GetIPs();
 
+            count = 0;
             total = iplist.Count();
 
             foreach (IPAddress ip in iplist)
@@ -121,11 +122,18 @@ namespace QuadaTra.MainClass
             try
             {
                 Win10NasInfo winfo = Newtonsoft.Json.JsonConvert.DeserializeObject<Win10NasInfo>(RespStr);
+                try
+                {
+                    ArpTable = ArpTool.GetArpTable();
+                }
+                catch (Exception)
+                {
+                }
                 tmpinfo = new NasInfo()
                 {
                     NasIP = IP,
                     HostName = winfo.HostName,
-                    MacAddr = (ArpTable.Any(o=>o.IP == IP) ? ArpTable.First(o => o.IP == IP).Mac : ""),
+                    MacAddr = (ArpTable.Any(o => o.IP.Equals(IP)) ? ArpTable.First(o => o.IP.Equals(IP)).Mac : ""),
                     Model = winfo.Model,
                     Version = winfo.Version,
                     SN = winfo.SN

@@ -25,6 +25,7 @@ namespace QuadaTra.MainClass
                 Thread th = new Thread(new HttpWorker(this).run);
                 th.Name = string.Format("Worker{0}", j);
                 th.Priority = ThreadPriority.Highest;
+                th.IsBackground = true;
                 threadList.Add(th);
             }
 
