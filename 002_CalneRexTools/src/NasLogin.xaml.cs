@@ -68,6 +68,7 @@ namespace QuadaTra
                 style1 = s.DymanicImage("NASBtn", "NASBtnHov");
                 this.btnLinktoNas.Style = style1;
                 style1 = s.DymanicImage("WidgetBtn", "WidgetBtnHov");
+                this.btnMainWindow.Style = style1;
                 finder = new QuadaTra.MainClass.FindCalneRex();
                 finder.Changed += new FindCalneRex.ChangeEventHandler(Finder_Changed);
 

@@ -14,6 +14,7 @@ namespace QuadaTra
     {
         private void Application_Startup(object sender, StartupEventArgs e)
         {
+            RegisterProgram();
             try
             {
                 if (e.Args.Count() > 0)

@@ -126,8 +126,9 @@ namespace QuadaTra.MainClass
                                 {
                                     try
                                     {
-                                        new BrushConverter();
+                                        BrushConverter converter = new BrushConverter();
                                         bool systemOk = xd.Descendants("system_error").First().Value.Trim() == "false";
+                                        ((MainWindow)_mainWindow).lblNasStatus.Background = (Brush)converter.ConvertFromString(systemOk ? "LightGreen" : "Red");
                                     }
                                     catch (Exception ex)
                                     {
