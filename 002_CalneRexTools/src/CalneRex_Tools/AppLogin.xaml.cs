@@ -56,6 +56,10 @@ namespace QuadaTra
                     userInfo[0].UserName = txtAccount.Text;
                     userInfo[0].key = key;
                     Application.Current.Properties["UserInfo"] = userInfo;
+                    if (chkRemember.IsChecked == true)
+                        File.WriteAllText(pwPath, DataEncrypt.Encrypt(userInfo[0].Info.HostName + "|" + ipaddr + "|" + txtAccount.Text + "|" + txtPassword.Password, "DES_KEY!", "DES_IV!!", true));
+                    else
+                        File.Delete(pwPath);
                     _mainWindow.LoadNasData();
                     this.Close();
                 }
@@ -76,11 +80,11 @@ namespace QuadaTra
         {
             try
             {
-                List<UserInfo> userInfo = (List<UserInfo>)Application.Current.Properties["UserInfo"];
+                pwPath = AppDomain.CurrentDomain.BaseDirectory + @"\" + "Telerik.Windows.Controls.TextBox.dll";
+                List<UserInfo> userInfo = (List<UserInfo>)Application.Current.Properties["UserInfoToLogin"];
                 if (userInfo != null)
                 {
                     ipaddr = userInfo[0].Info.NasIP;
-                    pwPath = AppDomain.CurrentDomain.BaseDirectory + @"\" + "Telerik.Windows.Controls.TextBox.dll";
                     if (File.Exists(pwPath))
                     {
                         string readText = "";
