@@ -15,14 +15,15 @@ namespace CalneRexTools.Tests
         [Fact]
         public void ExceptionIsWrittenToTheDaysFileUnderLogPath()
         {
-            WriteToLog.LogPath = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"));
+            string dir = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"))).FullName;
+            WriteToLog.LogPath = Path.Combine(dir, "Log");
 
             WriteToLog.Write("MainWindow", new InvalidOperationException("disk gone"));
 
             string file = WriteToLog.LogPath + @"\" + "MainWindow" + @"\" + DateTime.Now.ToString("yyyyMMdd") + ".log";
             Assert.Contains("MainWindow\tERR\t", File.ReadAllText(file));
             Assert.Contains("disk gone", File.ReadAllText(file));
-            File.Delete(file);
+            Directory.Delete(dir, true);
         }
 
         [Fact]
