@@ -125,12 +125,18 @@ namespace CalneRexNas
                             return "false";
                     if (command == "CheckSystemLock")
                         return "false";
-                    string value;
-                    form.TryGetValue("value", out value);
-                    List<string> record = command == "AppLogRecord" ? Log : Commands;
-                    lock (record)
-                        record.Add(command == "AppLogRecord" ? value : command);
-                    Console.WriteLine(command + (command == "AppLogRecord" ? ": " + value : ""));
+                    if (command == "AppLogRecord")
+                    {
+                        string value;
+                        form.TryGetValue("value", out value);
+                        lock (Log)
+                            Log.Add(value);
+                        Console.WriteLine("log: " + value);
+                        return "true";
+                    }
+                    lock (Commands)
+                        Commands.Add(command);
+                    Console.WriteLine("command: " + command);
                     return "true";
                 default:
                     return null;
