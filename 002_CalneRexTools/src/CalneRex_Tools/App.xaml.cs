@@ -41,7 +41,7 @@ namespace QuadaTra
         {
             try
             {
-                string exePath = Environment.CurrentDirectory + "\\" + "CalneRex Tools.exe";
+                string exePath = AppDomain.CurrentDomain.BaseDirectory + "CalneRex Tools.exe";
                 RegistryKey rkRt = Registry.ClassesRoot.CreateSubKey("QuadaTra");
                 rkRt.SetValue("", "URL:" + "QuadaTra" + " Protocol");
                 rkRt.SetValue("URL Protocol", "");
