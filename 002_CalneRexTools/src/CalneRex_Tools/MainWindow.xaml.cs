@@ -293,7 +293,7 @@ namespace QuadaTra
                     {
                         sr = new System.IO.StreamReader(receiveStream, Encoding.GetEncoding(_HttpWResponse.CharacterSet));
                     }
-                    remoteVersion = sr.ReadToEnd();
+                    remoteVersion = sr.ReadToEnd().Trim();
                     _HttpWResponse.Close();
                     sr.Close();
                 }
@@ -301,7 +301,11 @@ namespace QuadaTra
                 int result = 0;
                 if (!string.IsNullOrEmpty(innerVersion) && !string.IsNullOrEmpty(remoteVersion))
                 {
-                    result = string.Compare(innerVersion, remoteVersion, true);
+                    Version inner, remote;
+                    if (Version.TryParse(innerVersion, out inner) && Version.TryParse(remoteVersion, out remote))
+                        result = inner.CompareTo(remote);
+                    else
+                        result = string.Compare(innerVersion, remoteVersion, true);
                 }
 
                 if (result == -1)
