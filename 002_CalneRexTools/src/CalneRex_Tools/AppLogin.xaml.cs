@@ -47,7 +47,7 @@ namespace QuadaTra
                 List<UserInfo> userInfo = (List<UserInfo>)Application.Current.Properties["UserInfoToLogin"];
                 ipaddr = userInfo.FirstOrDefault().Info.NasIP;
                 string strParam = "username=" + txtAccount.Text;
-                strParam += "&password=" +  txtPassword.Password;
+                strParam += "&password=" +  Uri.EscapeDataString(txtPassword.Password);
 
                 HttpCommand hcmd = new HttpCommand("http://" + ipaddr + "/CalneRex/Index/app.php", strParam);
                 string key = hcmd.POSTCommand();
