@@ -96,7 +96,7 @@ namespace QuadaTra
         private void Finder_Changed(object sender, List<NasInfo> list, EventArgs e)
         {
 
-            this.Dispatcher.Invoke((Action)(() =>
+            this.Dispatcher.Invoke(() =>
             {
                 var all = list.Select(o => new
                 {
@@ -109,7 +109,7 @@ namespace QuadaTra
                 }).ToList();
 
                 radGridView.ItemsSource = all;
-            }));
+            });
         }
 
         private void showGrid()
@@ -127,10 +127,10 @@ namespace QuadaTra
             try
             {
                 //把ItemSource清空
-                this.Dispatcher.Invoke((Action)(() =>
+                this.Dispatcher.Invoke(() =>
                 {
                     radGridView.ItemsSource = new List<NasInfo>();
-                }));
+                });
                 finder.Scan();
             }
             catch (Exception ex)

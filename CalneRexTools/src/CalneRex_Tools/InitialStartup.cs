@@ -122,7 +122,7 @@ namespace QuadaTra.MainClass
 
                             if (xd.Descendants("Identity").First().Value.Trim() == "CalneRex")
                             {
-                                ((MainWindow)_mainWindow).Dispatcher.Invoke((Action)(() =>
+                                _mainWindow.Dispatcher.Invoke(() =>
                                 {
                                     try
                                     {
@@ -137,7 +137,7 @@ namespace QuadaTra.MainClass
                                 }
 
 
-                                ));
+                                );
                             }
 
                         }

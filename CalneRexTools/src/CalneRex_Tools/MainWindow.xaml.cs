@@ -280,7 +280,7 @@ namespace QuadaTra
 
                 string mUrl = "http://www.storagevendor.example/update/Version.htm";
                 string remoteVersion = string.Empty;
-                HttpWebResponse _HttpWResponse = (HttpWebResponse)((HttpWebRequest)WebRequest.Create(mUrl)).GetResponse();
+                HttpWebResponse _HttpWResponse = (HttpWebResponse)WebRequest.Create(mUrl).GetResponse();
                 if (_HttpWResponse.StatusCode == HttpStatusCode.OK)
                 {
                     System.IO.Stream receiveStream = _HttpWResponse.GetResponseStream();
