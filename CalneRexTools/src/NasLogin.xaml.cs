@@ -62,20 +62,12 @@ namespace QuadaTra
                 QuadaTra.MainClass.StyleSetting s = new MainClass.StyleSetting();
 
 
-                System.Windows.Style style1;
-                style1 = s.DymanicImage("exeScanBtn", "exeScanBtnHov");
-                this.btnRescan.Style = style1;
-                style1 = s.DymanicImage("NASBtn", "NASBtnHov");
-                this.btnLinktoNas.Style = style1;
-                style1 = s.DymanicImage("WidgetBtn", "WidgetBtnHov");
-                this.btnMainWindow.Style = style1;
+                this.btnRescan.Style = s.DymanicImage("exeScanBtn", "exeScanBtnHov");
+                this.btnLinktoNas.Style = s.DymanicImage("NASBtn", "NASBtnHov");
+                this.btnMainWindow.Style = s.DymanicImage("WidgetBtn", "WidgetBtnHov");
                 finder = new QuadaTra.MainClass.FindCalneRex();
                 finder.Changed += new FindCalneRex.ChangeEventHandler(Finder_Changed);
 
-                if (System.Windows.Application.Current.Properties["UserInfo"] != null)
-                {
-                    List<UserInfo> nasusers = (System.Collections.Generic.List<QuadaTra.MainClass.UserInfo>)System.Windows.Application.Current.Properties["UserInfo"];
-                }
                 radGridView.Focus();
                 finder.Scan();
             }

@@ -26,9 +26,7 @@ namespace QuadaTra
         {
             InitializeComponent();
 
-            StyleSetting setting = new StyleSetting();
-            Style style = setting.DymanicImage("exeLoginBtn", "exeLoginBtnHov");
-            btnLogin.Style = style;
+            btnLogin.Style = new StyleSetting().DymanicImage("exeLoginBtn", "exeLoginBtnHov");
 
             txtAccount.Focus();
         }

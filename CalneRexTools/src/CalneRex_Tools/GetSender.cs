@@ -25,9 +25,7 @@ namespace QuadaTra.MainClass
 
                 if (response.IsSuccessStatusCode)
                 {
-                    Task<string> postThread = response.Content.ReadAsStringAsync();
-                    postThread.Wait();
-                    ResponseData = postThread.Result;
+                    ResponseData = response.Content.ReadAsStringAsync().Result;
                     ret = true;
                     
                 }else
@@ -42,11 +40,10 @@ namespace QuadaTra.MainClass
         }
         public override bool Execute()
         {
-            bool ret = false;
             this.send();
             
 
-            return ret;
+            return false;
         }
     }
 }

@@ -111,8 +111,7 @@ namespace QuadaTra.MainClass
                         string nasurl = "http://" + nasip.ToString() + "/CalneRex/Index/calnerex.php";
                         using (var request = new HttpRequestMessage(HttpMethod.Post, nasurl))
                         {
-                            HttpResponseMessage response = null;
-                            response = await _client.SendAsync(request);
+                            HttpResponseMessage response = await _client.SendAsync(request);
                             response.EnsureSuccessStatusCode();
 
                             RespStr = await response.Content.ReadAsStringAsync();

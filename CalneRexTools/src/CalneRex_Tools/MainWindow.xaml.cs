@@ -33,9 +33,7 @@ namespace QuadaTra
         {
             try
             {
-                StyleSetting setting = new StyleSetting();
-                Style style = setting.DymanicImage("ScanNASBtn", "ScanNASBtnHov");
-                btnLogin.Style = style;
+                btnLogin.Style = new StyleSetting().DymanicImage("ScanNASBtn", "ScanNASBtnHov");
 
                 inis = new InitialStartup(this);
                 inis.Load();

@@ -60,9 +60,7 @@ namespace QuadaTra.GeneralClass
 
             HttpWebResponse ostreamReturn = (HttpWebResponse)httpWebRequest.GetResponse();
             StreamReader receiveStream = new StreamReader(ostreamReturn.GetResponseStream());
-            string returnstring = receiveStream.ReadToEnd();
-
-            return returnstring;
+            return receiveStream.ReadToEnd();
         }
     }
 }
