@@ -58,8 +58,8 @@ namespace QuadaTra.GeneralClass
                 Newstream.Write(data, 0, data.Length);
             }
 
-            HttpWebResponse ostreamReturn = (HttpWebResponse)httpWebRequest.GetResponse();
-            StreamReader receiveStream = new StreamReader(ostreamReturn.GetResponseStream());
+            HttpWebResponse response = (HttpWebResponse)httpWebRequest.GetResponse();
+            StreamReader receiveStream = new StreamReader(response.GetResponseStream());
             return receiveStream.ReadToEnd();
         }
     }

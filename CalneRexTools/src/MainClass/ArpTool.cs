@@ -58,7 +58,7 @@ namespace QuadaTra.MainClass
 
         public static List<ArpData> GetArpTable()
         {
-            List<ArpData> dict = new List<ArpData>();
+            List<ArpData> arpTable = new List<ArpData>();
             int AdrLen = 0;
             int i = GetIpNetTable(IntPtr.Zero, ref AdrLen, false);
             if (i != ERROR_INSUFFICIENT_BUFFER)
@@ -89,7 +89,7 @@ namespace QuadaTra.MainClass
                         row.mac0.ToString("X2"), row.mac1.ToString("X2"), row.mac2.ToString("X2"), row.mac3.ToString("X2"),
                         row.mac4.ToString("X2"), row.mac5.ToString("X2"));
 
-                    dict.Add(new ArpData() { IP = ip, Mac = macAddress });
+                    arpTable.Add(new ArpData() { IP = ip, Mac = macAddress });
                 }
             }
             finally
@@ -97,7 +97,7 @@ namespace QuadaTra.MainClass
                 Marshal.FreeCoTaskMem(TableBase);
             }
 
-            return dict;
+            return arpTable;
         }
     }
 }
